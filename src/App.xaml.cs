@@ -12,12 +12,9 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using MelsaRa.Shared.Lib.Base.Localization;
-using MelsaRa.Shared.Lib.Base.SysConsole;
 using MelsaRa.Shared.Lib.UI.Dialogs;
 using MelsaRa.ShellConfig.Lib;
-using MelsaRa.ShellConfig.WinApp.Localization;
 using MelsaRa.ShellConfig.WinApp.UI.Dialogs;
-using MelsaRa.ShellConfig.WinApp.UI.Windows;
 
 namespace MelsaRa.ShellConfig.WinApp
 {
@@ -300,7 +297,7 @@ namespace MelsaRa.ShellConfig.WinApp
             // shown.
             if(string.IsNullOrEmpty(MelsaRa.Shared.Lib.Base.Config.Product.ProductName))
             {
-                MessageBoxEx.Show(Properties.Resources.NoValidProductFound, Properties.Resources.NoValidProductFound_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBoxEx.Show(ShellConfig.WinApp.Properties.Resources.NoValidProductFound, ShellConfig.WinApp.Properties.Resources.NoValidProductFound_Title, MessageBoxButton.OK, MessageBoxImage.Error);
                 Shutdown();
                 return;
             }

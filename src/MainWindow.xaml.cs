@@ -1,5 +1,5 @@
 using MelsaRa.ShellConfig.Lib;
-using MelsaRa.ShellConfig.Lib.TargetSystem;
+using static MelsaRa.ShellConfig.Lib.TargetSystem;
 using MelsaRa.ShellConfig.WinApp.UI.Dialogs;
 using System.Diagnostics;
 using System.IO;
@@ -300,9 +300,9 @@ public partial class MainWindow : Window
 
 	private void FixupDriveLetters()
 	{
-		if (App.targetSystem.WindowsList.Count > 1)
+		if (App.targetSystem.WindowsList.Count != 1)
 		{
-			/// if more then one images we can't fixup the volume root
+			/// unless exactly one image was found we can't fixup the volume root
 			return;
 		}
 

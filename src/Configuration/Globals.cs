@@ -35,6 +35,7 @@ namespace MelsaRa.ShellConfig.WinApp.Configuration {
 
         public static void Init()
         {
+            MelsaRa.Shared.Lib.Base.Config.Product.ProductName = ProductName;
         }
 
         public static string CompanyLogoPath = "MelsaRaLogoPath";

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using MelsaRa.ShellConfig.WinApp.UI.Dialogs;
-using MelsaRa.ShellConfig.Lib.Partition;
+using static MelsaRa.ShellConfig.Lib.Partition;
 using MelsaRa.Shared.Lib.UI.Support;
 using ROOT.CIMV2.Win32;
 

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ManagedNativeWifi;
 using MelsaRa.ShellConfig.WinApp.UI.Dialogs;
-using MelsaRa.ShellConfig.Lib.Network;
+using static MelsaRa.ShellConfig.Lib.Network;
 using MelsaRa.Shared.Lib.UI.Support;
 using ROOT.CIMV2.Win32;
 using System.Threading;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using MelsaRa.ShellConfig.WinApp.UI.Dialogs;
-using MelsaRa.ShellConfig.Lib.Screen;
+using static MelsaRa.ShellConfig.Lib.Screen;
 using MelsaRa.Shared.Lib.UI.Support;
 
 namespace MelsaRa.ShellConfig.WinApp.UI.Dialogs;

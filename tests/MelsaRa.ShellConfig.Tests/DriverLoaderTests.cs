@@ -1,0 +1,12 @@
+using MelsaRa.ShellConfig.Lib;
+
+namespace MelsaRa.ShellConfig.Tests;
+
+public class DriverLoaderTests
+{
+    [Fact]
+    public void FriendlyNameOfNoHardwareIdIsNull()
+    {
+        Assert.Null(DriverLoader.GetFriendlyName(null));
+    }
+}
