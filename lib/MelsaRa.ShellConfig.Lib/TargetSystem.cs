@@ -48,10 +48,10 @@ namespace MelsaRa.ShellConfig.Lib
         }
 
         /// <summary>
-        /// Opens a hive file without loading it into this system's registry, and closes it after
-        /// the read.
+        /// Opens a key of a hive file without loading the hive into this system's registry, and
+        /// closes both after the read.
         /// </summary>
-        private static T ReadOfflineHive<T>(string hiveFile, Func<RegistryKey, T> read)
+        private static T ReadOfflineHive<T>(string hiveFile, string subKeyName, Func<RegistryKey?, T> read)
         {
             var error = NativeMethods.RegLoadAppKey(hiveFile, out var handle, NativeMethods.KEY_READ, 0, 0);
             if (error != 0)
@@ -60,7 +60,8 @@ namespace MelsaRa.ShellConfig.Lib
             }
 
             using var key = RegistryKey.FromHandle(handle);
-            return read(key);
+            using var subKey = key.OpenSubKey(subKeyName);
+            return read(subKey);
         }
 
         private static IEnumerable<(string Name, byte[] Record)> ReadMountedDevices(RegistryKey? mountedDevicesKey)
@@ -89,10 +90,10 @@ namespace MelsaRa.ShellConfig.Lib
                 Fullpath = fullpath;
 
                 var config = Path.Combine(fullpath, @"System32\config");
-                var build = ReadOfflineHive(Path.Combine(config, "SOFTWARE"), q => q.OpenSubKey(@"Microsoft\Windows NT\CurrentVersion")?.GetValue("CurrentBuildNumber") as string);
+                var build = ReadOfflineHive(Path.Combine(config, "SOFTWARE"), @"Microsoft\Windows NT\CurrentVersion", q => q?.GetValue("CurrentBuildNumber") as string);
                 Title = GetWindowsTitleCallback?.Invoke(build ?? string.Empty) ?? build ?? string.Empty;
 
-                var targetRecords = ReadOfflineHive(Path.Combine(config, "SYSTEM"), q => ReadMountedDevices(q.OpenSubKey("MountedDevices")));
+                var targetRecords = ReadOfflineHive(Path.Combine(config, "SYSTEM"), "MountedDevices", ReadMountedDevices);
                 using var localKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\MountedDevices");
                 MountedDevices = MountedDevice.Match(targetRecords, ReadMountedDevices(localKey)).ToList();
             }
