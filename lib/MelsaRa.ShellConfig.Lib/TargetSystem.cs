@@ -25,6 +25,8 @@ namespace MelsaRa.ShellConfig.Lib
             WindowsList.Clear();
 
             var runningSystemRoot = Path.GetPathRoot(Environment.SystemDirectory);
+            using var localKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\MountedDevices");
+            var localRecords = ReadMountedDevices(localKey);
             foreach (var drive in DriveInfo.GetDrives())
             {
                 if (!drive.IsReady || string.Equals(drive.Name, runningSystemRoot, StringComparison.OrdinalIgnoreCase))
@@ -35,7 +37,7 @@ namespace MelsaRa.ShellConfig.Lib
                 var windowsFolder = Path.Combine(drive.Name, "Windows");
                 if (File.Exists(Path.Combine(windowsFolder, @"System32\config\SOFTWARE")) && File.Exists(Path.Combine(windowsFolder, @"System32\config\SYSTEM")))
                 {
-                    WindowsList.Add(new WindowsSystem(windowsFolder));
+                    WindowsList.Add(new WindowsSystem(windowsFolder, localRecords));
                 }
             }
 
@@ -85,7 +87,10 @@ namespace MelsaRa.ShellConfig.Lib
             /// </summary>
             public static Func<string, string>? GetWindowsTitleCallback;
 
-            public WindowsSystem(string fullpath)
+            /// <summary>
+            /// localRecords: the running system's MountedDevices records.
+            /// </summary>
+            public WindowsSystem(string fullpath, IEnumerable<(string Name, byte[] Record)> localRecords)
             {
                 Fullpath = fullpath;
 
@@ -94,8 +99,7 @@ namespace MelsaRa.ShellConfig.Lib
                 Title = GetWindowsTitleCallback?.Invoke(build ?? string.Empty) ?? build ?? string.Empty;
 
                 var targetRecords = ReadOfflineHive(Path.Combine(config, "SYSTEM"), "MountedDevices", ReadMountedDevices);
-                using var localKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\MountedDevices");
-                MountedDevices = MountedDevice.Match(targetRecords, ReadMountedDevices(localKey)).ToList();
+                MountedDevices = MountedDevice.Match(targetRecords, localRecords).ToList();
             }
 
             /// <summary>
