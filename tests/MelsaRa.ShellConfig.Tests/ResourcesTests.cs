@@ -18,6 +18,7 @@ public class ResourcesTests
             .Where(q => q.PropertyType == typeof(string) && q.GetValue(null) == null)
             .Select(q => q.Name);
         Assert.Empty(missing);
+        Assert.Equal("About_Version", Resources.About_Version);
         Assert.Equal(" Choose the drive to assign:", Resources.Assign_ChooseDrive);
         Assert.Equal("Drivers found for all #DEVICES#.", Resources.AllDriversFound);
     }
