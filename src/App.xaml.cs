@@ -135,6 +135,7 @@ namespace MelsaRa.ShellConfig.WinApp
             }
             catch (Exception exception)
             {
+                MessageBox.Show(exception.Message);
             }
             finally
             {
@@ -205,9 +206,9 @@ namespace MelsaRa.ShellConfig.WinApp
                 else
                 {
                     NamedPipeClientSendOptions();
-                    // Shutdown here does not leave the constructor, so culture setup and the
-                    // licence check still run for this instance.
+                    // Shutdown does not leave the constructor by itself; this instance only exits.
                     Shutdown();
+                    return;
                 }
             }
             // Any installed UI language other than German falls back to English.

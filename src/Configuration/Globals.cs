@@ -19,7 +19,8 @@ namespace MelsaRa.ShellConfig.WinApp.Configuration {
                 {
                     // Reads the 64-bit registry view so a 32-bit process still finds the key under
                     // the native SOFTWARE hive.
-                    Microsoft.Win32.RegistryKey key = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64)
+                    using Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
+                    using Microsoft.Win32.RegistryKey key = baseKey
                        .OpenSubKey(@"SOFTWARE\ALRITRA\ALRITRA BlueCon\SubProduct");
 
                     // A missing key or a missing Name value falls back to BlueConName; the result

@@ -97,11 +97,11 @@ public partial class StatusControl : UserControl
     }
 
     /// <summary>
-    /// Reports the change button's measured width, which is only known after layout, so the main
-    /// window can align the rows.
+    /// Reports the title's measured width, which is only known after layout, so the main window
+    /// can align the rows.
     /// </summary>
     protected void UserControl_Loaded(object sender, RoutedEventArgs e)
     {
-        MainWindow.Instance?.SetActualWithOfTitle(ChangeButton.ActualWidth);
+        MainWindow.Instance?.SetActualWithOfTitle(TitleControl.ActualWidth);
     }
 }
