@@ -101,7 +101,7 @@ namespace MelsaRa.ShellConfig.WinApp
                 _namedPipeServerStream);
         }
 
-        private readonly object _namedPiperServerThreadLock = new object();
+        private readonly object _namedPipeServerThreadLock = new object();
 
         /// <summary>
         /// </summary>
@@ -114,7 +114,7 @@ namespace MelsaRa.ShellConfig.WinApp
                 // first, which ends the loop without re-arming.
                 _namedPipeServerStream?.EndWaitForConnection(iAsyncResult);
 
-                lock (_namedPiperServerThreadLock)
+                lock (_namedPipeServerThreadLock)
                 {
                     // The callback runs on a thread-pool thread, so window creation must be
                     // marshalled to the UI thread.
@@ -309,9 +309,9 @@ namespace MelsaRa.ShellConfig.WinApp
             WallpaperHost.Show();
             // The window needs a handle to be moved, so this must come after Show.
             App.SendWpfWindowBack(WallpaperHost);
-            MelsaRa.ShellConfig.WinApp.UI.Dialogs.PleaseWaitDialog pleaseWaietDialog = new MelsaRa.ShellConfig.WinApp.UI.Dialogs.PleaseWaitDialog();
+            MelsaRa.ShellConfig.WinApp.UI.Dialogs.PleaseWaitDialog pleaseWaitDialog = new MelsaRa.ShellConfig.WinApp.UI.Dialogs.PleaseWaitDialog();
             // Modal: the main window is created only once the wait dialog closes.
-            pleaseWaietDialog.ShowDialog();
+            pleaseWaitDialog.ShowDialog();
             wnd = new MainWindow(true);
             wnd.Show();
         }
