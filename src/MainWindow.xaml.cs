@@ -185,7 +185,7 @@ public partial class MainWindow : Window
 	/// <summary>
 	/// The width only grows, so all three titles line up with the widest one seen.
 	/// </summary>
-	public void SetActualWithOfTitle(double actualWidth)
+	public void SetActualWidthOfTitle(double actualWidth)
 	{
 		if (actualWidth > CurrentActualWidth)
 		{

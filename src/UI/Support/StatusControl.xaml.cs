@@ -102,6 +102,6 @@ public partial class StatusControl : UserControl
     /// </summary>
     protected void UserControl_Loaded(object sender, RoutedEventArgs e)
     {
-        MainWindow.Instance?.SetActualWithOfTitle(TitleControl.ActualWidth);
+        MainWindow.Instance?.SetActualWidthOfTitle(TitleControl.ActualWidth);
     }
 }
