@@ -84,9 +84,7 @@ public partial class MainWindow : Window
 			}
 			else
 			{
-				int connectionType;
-
-				if (IsConnectedToInternet(out connectionType, out _))
+				if (IsConnectedToInternet(out _, out _))
 				{
 					NetworkStatusControl.Text = Properties.Resources.NetworkAndInternetOK;
 					NetworkStatusControl.Status = UI.Support.StatusEnum.OK;
@@ -94,7 +92,7 @@ public partial class MainWindow : Window
 				else
 				{
 					// A device whose configuration is null counts as having no address.
-					if (App.network.NetworkDevices.Any(q => ((NetworkAdapterConfiguration?)q.Configuration)?.IPAddress.Any() == true))
+					if (App.network.NetworkDevices.Any(q => q.Configuration?.IPAddress.Any() == true))
 					{
 						NetworkStatusControl.Text = Properties.Resources.NetworkAndNoInternet;
 						NetworkStatusControl.Status = UI.Support.StatusEnum.Warning;

@@ -111,9 +111,8 @@ namespace MelsaRa.ShellConfig.WinApp.UI.Controls
                 var id = selectedDevice?.HardwareIDs?.First();
                 if (id == null)
                     return;
-                var success = false;
                 // The success flag is not checked; the tree is refreshed either way.
-                MelsaRa.ShellConfig.Lib.DriverLoader.UpdateDriver(id, dialog.FileName, out success);
+                MelsaRa.ShellConfig.Lib.DriverLoader.UpdateDriver(id, dialog.FileName, out _);
                 // Blocks the UI thread for 3 seconds before rescanning, giving the device time to
                 // re-enumerate.
                 System.Threading.Thread.Sleep(3000);

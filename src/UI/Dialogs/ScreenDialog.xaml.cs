@@ -26,8 +26,7 @@ public partial class ScreenDialog : Window
         var active = AvailableResolutions.Where(q => q.ActiveSetting).FirstOrDefault();
         if (active != null)
         {
-            var index = AvailableResolutions.IndexOf(active);
-            AvailableResolutionList.SelectedIndex = index;
+            AvailableResolutionList.SelectedIndex = AvailableResolutions.IndexOf(active);
         }
     }
     private void Close_Click(object sender, RoutedEventArgs e)
