@@ -6,7 +6,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
-using ROOT.CIMV2.Win32;
 using MelsaRa.ShellConfig.WinApp.Properties;
 using System.Management;
 using static MelsaRa.ShellConfig.Lib.Base;
